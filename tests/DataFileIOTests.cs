@@ -8,7 +8,6 @@ using Xunit;
 
 using CorrelationData;
 using SATDataCollectionMgr;
-using SATDataFileIO;
 
 // Windows Forms wants one thread.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
