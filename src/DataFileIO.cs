@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using CorrelationData;
 using SATDataCollectionMgr;
-using SATDataFileIO;
 
 namespace SATDataFileIO
 {
@@ -81,18 +80,18 @@ namespace SATDataFileIO
                 // Files over 1,000,000 bytes get the dialog, refreshed every tenth of the size.
                 // For example, a 5,000,000-byte file refreshes after each 500,000 counted
                 // characters.
-                if (file_size > 1000000) update_size = (long)(file_size / 10);
+                if (file_size > 1000000) update_size = file_size / 10;
                 if(update_size > 0)
                 {
                     pPwDialog = new FormWaitDialog();
 
                     pPwDialog.TitleMsg = "Read File... [" + pFI.Name + "]";
-                    pPwDialog.ProgressMax = (int)100;
-                    pPwDialog.ProgressMin = (int)0;
+                    pPwDialog.ProgressMax = 100;
+                    pPwDialog.ProgressMin = 0;
                     pPwDialog.ProgressStep = 1;
-                    pPwDialog.ProgressValue = (int)0;
+                    pPwDialog.ProgressValue = 0;
                     pPwDialog.ProgressMsg = "0%";
-                    pPwDialog.ProgressValue = (int)0;
+                    pPwDialog.ProgressValue = 0;
 
                     // Shown modeless, so reading continues on this thread; DoEvents keeps the
                     // dialog painted and lets Cancel be clicked.
@@ -105,7 +104,7 @@ namespace SATDataFileIO
                 {
                     Cursor.Current = Cursors.WaitCursor;
                 }
-                using (StreamReader sr = new StreamReader(@path, Encoding.Default))
+                using (StreamReader sr = new StreamReader(path, Encoding.Default))
                 {
                     cin = sr;
 
@@ -197,7 +196,7 @@ namespace SATDataFileIO
                                 pPwDialog.ProgressMsg = testsite.ToString() + "%";
 
                                 //進捗度（％）表示
-                                pPwDialog.ProgressValue = (int)testsite;
+                                pPwDialog.ProgressValue = testsite;
                                 Application.DoEvents();
                             }
                         }
@@ -246,8 +245,7 @@ namespace SATDataFileIO
                                         for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
                                         {
                                             InLotData.MeasData[DutNo].TestInfo[m] = new TestItem();
-                                            int e1 = m + 1;
-                                            InLotData.MeasData[DutNo].TestInfo[m].TestID = cell[e1];
+                                            InLotData.MeasData[DutNo].TestInfo[m].TestID = cell[m + 1];
                                         }
                                     }
                                     bi = false;
@@ -256,8 +254,7 @@ namespace SATDataFileIO
                                 {
                                     for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
                                     {
-                                        int e1 = m + 1;
-                                        InLotData.MeasData[DutNo].TestInfo[m].TestName = cell[e1];
+                                        InLotData.MeasData[DutNo].TestInfo[m].TestName = cell[m + 1];
                                     }
                                 }
                                 else if(nLevel == LineNo.LineNoPinName)
@@ -266,40 +263,35 @@ namespace SATDataFileIO
                                     // nLevel starts at 1.
                                     for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
                                     {
-                                        int e1 = m + 1;
-                                        InLotData.MeasData[DutNo].TestInfo[m].PinName = cell[e1];
+                                        InLotData.MeasData[DutNo].TestInfo[m].PinName = cell[m + 1];
                                     }
                                 }
                                 else if(nLevel == LineNo.LineNoTestInstance)
                                 {
                                     for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
                                     {
-                                        int e1 = m + 1;
-                                        InLotData.MeasData[DutNo].TestInfo[m].TestInstance = cell[e1];
+                                        InLotData.MeasData[DutNo].TestInfo[m].TestInstance = cell[m + 1];
                                     }
                                 }
                                 else if (nLevel == LineNo.LineNoUnit)
                                 {
                                     for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
                                     {
-                                        int e1 = m + 1;
-                                        InLotData.MeasData[DutNo].TestInfo[m].Unit = cell[e1];
+                                        InLotData.MeasData[DutNo].TestInfo[m].Unit = cell[m + 1];
                                     }
                                 }
                                 else if (nLevel == LineNo.LineNoUpperJudgeLimit)
                                 {
                                     for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
                                     {
-                                        int e1 = m + 1;
-                                        InLotData.MeasData[DutNo].TestInfo[m].UpperJudgeLimit = cell[e1];
+                                        InLotData.MeasData[DutNo].TestInfo[m].UpperJudgeLimit = cell[m + 1];
                                     }
                                 }
                                 else if (nLevel == LineNo.LineNoLowerJudgeLimit)
                                 {
                                     for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
                                     {
-                                        int e1 = m + 1;
-                                        InLotData.MeasData[DutNo].TestInfo[m].LowerJudgeLimit = cell[e1];
+                                        InLotData.MeasData[DutNo].TestInfo[m].LowerJudgeLimit = cell[m + 1];
                                     }
                                 }
                                 else if (nLevel >= LineNo.LineNoLowerJudgeLimit + 1)
@@ -316,9 +308,8 @@ namespace SATDataFileIO
                                             // j exists; j counts the rows stored for the current
                                             // DUT.
                                             InLotData.MeasData[DutNo].TestInfo[m].DataResize(j + 1);
-                                            int i1 = m + 1;
                                             double dVal;
-                                            bool bRet = double.TryParse(cell[i1], out dVal);
+                                            bool bRet = double.TryParse(cell[m + 1], out dVal);
                                             if (bRet == true)
                                             {
                                                 InLotData.MeasData[DutNo].TestInfo[m].Data[j].Enabled = true;
@@ -330,7 +321,7 @@ namespace SATDataFileIO
                                                 // "Infinity" and "-Infinity" mapped to infinities
                                                 // and anything else to NaN.
                                                 InLotData.MeasData[DutNo].TestInfo[m].Data[j].Enabled = false;
-                                                InLotData.MeasData[DutNo].TestInfo[m].Data[j].MeasValue = GetRealValueFromString(cell[i1].Trim());
+                                                InLotData.MeasData[DutNo].TestInfo[m].Data[j].MeasValue = GetRealValueFromString(cell[m + 1].Trim());
                                             }
                                         }
                                         j++;
@@ -361,7 +352,7 @@ namespace SATDataFileIO
                     {
                         pPwDialog.ProgressMsg = "100%";
                         pPwDialog.ProgressValue = 100;
-                        System.Windows.Forms.Application.DoEvents();
+                        Application.DoEvents();
                     }
 
                     pPwDialog.Close();
@@ -503,8 +494,7 @@ namespace SATDataFileIO
         {
             string sAns;
             int pos, pos2;                    // saving target string pos
-            string sTmp = sFieldText;
-            string sSrc = sTmp;
+            string sSrc = sFieldText;
             sAns = "";
             int I = sSrc.Length;
             pos2 = 0;

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.ExceptionServices;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -48,7 +47,7 @@ namespace SATDataFileIO
                 // would throw.
                 if(value >= progBarMeter.Minimum && value <= progBarMeter.Maximum)
                 {
-                    progBarMeter.Value = (int)value; 
+                    progBarMeter.Value = value; 
                     
                 }
             }
@@ -86,14 +85,11 @@ namespace SATDataFileIO
         private void FormWaitDialog_Load(object sender_, EventArgs e_)
         {
             #region Resizing window
-            Control con;
             int minLeft = int.MaxValue, minTop = int.MaxValue;
             int maxRight = -1, maxBottom = -1;
 
-            foreach(Control con_ in this.Controls)
+            foreach(Control con in this.Controls)
             {
-                con = con_ as Control;
-
                 if (con.Left < minLeft) minLeft = con.Left;
                 if (con.Top < minTop) minTop = con.Top;
 
