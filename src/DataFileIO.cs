@@ -50,7 +50,7 @@ namespace SATDataFileIO
         public FILEIO_VAL LoadStatisticalAnalysisDataFile(string path, ref MeasurementData InLotData, Form pOwner)
         {
             bool bException = false;
-            int ExceedLine = 0;
+            int ColonPos = 0;
             FormWaitDialog pPwDialog = null;
             string[] cell = null;
             long file_size = 0L;
@@ -108,11 +108,11 @@ namespace SATDataFileIO
                 {
                     cin = sr;
 
-                    int testsite;
+                    int percent;
                     
                     int nLevel = 0;
                     string strLine = null;
-                    bool bi = false;
+                    bool bAllocTestInfo = false;
                     bool bContinuous;
 
                     //　ファイル種情報読込　
@@ -130,18 +130,18 @@ namespace SATDataFileIO
                         {}
                         else if (strLine.IndexOf("# File Revision:") >= 0)
                         {
-                            ExceedLine = strLine.IndexOf(":");
-                            if (ExceedLine >= 0) InLotData.FileRevision = strLine.Substring(ExceedLine + 1).Trim();
+                            ColonPos = strLine.IndexOf(":");
+                            if (ColonPos >= 0) InLotData.FileRevision = strLine.Substring(ColonPos + 1).Trim();
                         }
                         else if (strLine.IndexOf("# DUT:") >= 0)
                         {
-                            ExceedLine = strLine.IndexOf(":");
-                            if (ExceedLine >= 0) InLotData.Dutinfo = strLine.Substring(ExceedLine + 1).Trim();
+                            ColonPos = strLine.IndexOf(":");
+                            if (ColonPos >= 0) InLotData.Dutinfo = strLine.Substring(ColonPos + 1).Trim();
                         }
                         else if (strLine.IndexOf("# PlanFile:") >= 0)
                         {
-                            ExceedLine = strLine.IndexOf(":");
-                            if (ExceedLine >= 0) InLotData.TestPlanName = strLine.Substring(ExceedLine + 1).Trim();
+                            ColonPos = strLine.IndexOf(":");
+                            if (ColonPos >= 0) InLotData.TestPlanName = strLine.Substring(ColonPos + 1).Trim();
 
                         }
                         else if (strLine.IndexOf("# Data") >= 0)
@@ -192,11 +192,11 @@ namespace SATDataFileIO
                             {
                                 file_readed_size_prev = file_readed_size;
                                 // For example, 3,000,000 counted out of 5,000,000 gives 60.
-                                testsite = (int)((file_readed_size * 100) / file_size);
-                                pPwDialog.ProgressMsg = testsite.ToString() + "%";
+                                percent = (int)((file_readed_size * 100) / file_size);
+                                pPwDialog.ProgressMsg = percent.ToString() + "%";
 
                                 //進捗度（％）表示
-                                pPwDialog.ProgressValue = testsite;
+                                pPwDialog.ProgressValue = percent;
                                 Application.DoEvents();
                             }
                         }
@@ -216,7 +216,7 @@ namespace SATDataFileIO
                                 // count, and allows TestInfo to be allocated again.
                                 DutNo++;
                                 InLotData.MeasData[DutNo].DutNo = cField[0].Trim();
-                                bi = true;
+                                bAllocTestInfo = true;
                                 j = 0;
                                 nLevel = 1;
                             }
@@ -239,7 +239,7 @@ namespace SATDataFileIO
                                 {
                                     // TestInfo is sized once per DUT from the test ID row. Later
                                     // rows need at least as many cells, or indexing throws.
-                                    if (bi == true)
+                                    if (bAllocTestInfo == true)
                                     {
                                         InLotData.MeasData[DutNo].TestInfo = new TestItem[k];
                                         for (int m = 0; m < InLotData.MeasData[DutNo].TestInfo.Length; m++)
@@ -248,7 +248,7 @@ namespace SATDataFileIO
                                             InLotData.MeasData[DutNo].TestInfo[m].TestID = cell[m + 1];
                                         }
                                     }
-                                    bi = false;
+                                    bAllocTestInfo = false;
                                 }
                                 else if (nLevel == LineNo.LineNoTestName)
                                 {
@@ -496,7 +496,7 @@ namespace SATDataFileIO
             int pos, pos2;                    // saving target string pos
             string sSrc = sFieldText;
             sAns = "";
-            int I = sSrc.Length;
+            int nLength = sSrc.Length;
             pos2 = 0;
 
             bool bL = true;
@@ -533,7 +533,7 @@ namespace SATDataFileIO
             }
 
             // Appends the text after the last quote, or the whole field when it has no quotes.
-            sAns += sSrc.Substring(pos2, I - pos2);
+            sAns += sSrc.Substring(pos2, nLength - pos2);
             
             if (sAns.IndexOf("\\n") != -1) sAns = sAns.Replace("\\n", "\n");
 

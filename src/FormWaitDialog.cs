@@ -82,7 +82,7 @@ namespace SATDataFileIO
             }
         }
 
-        private void FormWaitDialog_Load(object sender_, EventArgs e_)
+        private void FormWaitDialog_Load(object sender, EventArgs e)
         {
             #region Resizing window
             int minLeft = int.MaxValue, minTop = int.MaxValue;
